@@ -970,7 +970,7 @@ public class EnemyController : MonoBehaviour
         ObjectInHand = hand.ObjectInHand();
         if (ObjectInHand!=null)
         {
-            if (ObjectInHand.GetComponentInChildren<Trash>().weight == Trash.Weight.ToSmall)
+            if (ObjectInHand.GetComponentInChildren<Trash>().weight == Trash.Weight.InHand)
             {
                 CurentScin.GetComponent<Animator>().Play("Throw");
             }
@@ -1043,7 +1043,7 @@ public class EnemyController : MonoBehaviour
             rb1.GetComponent<Rigidbody>().AddForce(ForceDirection.transform.forward * Force* Efect, ForceMode.Impulse);
             // Small items collide with the player again immediately. Heavier ones get their
             // collisions back after one physics step.
-            if (ObjectInHand.GetComponentInChildren<Trash>().weight == Trash.Weight.ToSmall)
+            if (ObjectInHand.GetComponentInChildren<Trash>().weight == Trash.Weight.InHand)
             {
                 foreach (Collider coll in PlayerController.Instance.gameObject.GetComponentsInChildren<Collider>(true))
                 {
@@ -1409,7 +1409,7 @@ public class EnemyController : MonoBehaviour
         }
 
         
-        if (trash.weight == Trash.Weight.ToSmall)
+        if (trash.weight == Trash.Weight.InHand)
         {
             other.transform.SetParent(hand.Light.transform);
             CurentScin.GetComponent<Animator>().Play("PickUpLight");
