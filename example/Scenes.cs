@@ -216,14 +216,13 @@ public static class Scenes
 
         new GameObject("LocationsManager").AddComponent<LocationsManager>().loadingScreen = ui.LoadingScreen;
 
-        var arena = new GameObject("Arena");
-        var spawnObject = Add<SpawnObject>("SpawnObject", arena);
+        var spawnObject = Add<SpawnObject>("SpawnObject", null);
         spawnObject.Objects = new[] { Throwable("Box", prefabs, 1, Trash.Weight.InHand), Throwable("Barrel", prefabs, 8, Trash.Weight.OverHead) };
         spawnObject.Count = 5;
         spawnObject.Radius = 8;
         spawnObject.MaxWeight = 10;
 
-        var spawn = Add<SpawnPlayers>("SpawnPlayers", arena);
+        var spawn = Add<SpawnPlayers>("SpawnPlayers", null);
         spawn.PlayerPrefab = player;
         spawn.EnemyPrefab = bot;
         spawn.EnemiesCount = 4;

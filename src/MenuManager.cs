@@ -297,8 +297,7 @@ public class MenuManager : MonoBehaviour
 	private void Update()
 	{
 		
-		// The next arrow hides at the last index; the previous arrow is updated only when next is
-		// shown, so at the last index it keeps its old state.
+		// Each arrow hides at its end of the list.
 		if (CurrentDiff >= GameSettings.Instance.Difficiltys.Length - 1)
 		{
 			nextDiff.gameObject.SetActive(false);
@@ -306,14 +305,14 @@ public class MenuManager : MonoBehaviour
 		else
 		{
 			nextDiff.gameObject.SetActive(true);
-			if (CurrentDiff <= 0)
-			{
-				prewDiff.gameObject.SetActive(false);
-			}
-			else
-			{
-				prewDiff.gameObject.SetActive(true);
-			}
+		}
+		if (CurrentDiff <= 0)
+		{
+			prewDiff.gameObject.SetActive(false);
+		}
+		else
+		{
+			prewDiff.gameObject.SetActive(true);
 		}
 
 		if (LocationNumber >= GameSettings.Instance.Locations.Length - 1)
@@ -323,15 +322,14 @@ public class MenuManager : MonoBehaviour
 		else
 		{
 			nextLocation.gameObject.SetActive(true);
-
-			if (LocationNumber <= 0)
-			{
-				prewLocation.gameObject.SetActive(false);
-			}
-			else
-			{
-				prewLocation.gameObject.SetActive(true);
-			}
+		}
+		if (LocationNumber <= 0)
+		{
+			prewLocation.gameObject.SetActive(false);
+		}
+		else
+		{
+			prewLocation.gameObject.SetActive(true);
 		}
 
 		// Continue is blocked while the shown skin is not owned.

@@ -165,6 +165,8 @@ namespace UnityEngine
             for (var fresh = Running(false); fresh.Count > 0; fresh = Running(false))
                 foreach (var mb in fresh)
                 {
+                    if (!mb.isActiveAndEnabled || mb.destroyed)
+                        continue;
                     mb.started = true;
                     Send(mb, "Start");
                 }

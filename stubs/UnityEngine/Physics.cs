@@ -110,8 +110,8 @@ namespace UnityEngine
 
         /// <summary>
         /// For the host: a and b start (begin) or stop touching. Trigger messages go to both sides when
-        /// either has a trigger collider, collision messages when both have solid ones; ignored pairs and
-        /// disabled colliders send nothing.
+        /// either has a trigger collider, then collision messages when both have solid ones that are still
+        /// enabled and not ignored; ignored pairs and disabled colliders send nothing.
         /// </summary>
         public static void Touch(GameObject a, GameObject b, bool begin)
         {
@@ -139,7 +139,7 @@ namespace UnityEngine
                 Tell(a, begin ? "OnTriggerEnter" : "OnTriggerExit", triggerB);
                 Tell(b, begin ? "OnTriggerEnter" : "OnTriggerExit", triggerA);
             }
-            if (solidA != null)
+            if (solidA != null && solidA.enabled && solidB.enabled && !GetIgnoreCollision(solidA, solidB))
             {
                 Tell(a, begin ? "OnCollisionEnter" : "OnCollisionExit", new Collision { gameObject = b, collider = solidB });
                 Tell(b, begin ? "OnCollisionEnter" : "OnCollisionExit", new Collision { gameObject = a, collider = solidA });
