@@ -14,7 +14,6 @@ namespace UnityEngine
         public void Play(string stateName) => state = stateName;
         public void SetBool(string name, bool value) => bools[name] = value;
         public void SetFloat(string name, float value) => floats[name] = value;
-        public bool GetBool(string name) => bools.TryGetValue(name, out var value) && value;
         public float GetFloat(string name) => floats.TryGetValue(name, out var value) ? value : 0;
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo(state);
     }
@@ -32,10 +31,8 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public AudioClip clip;
         public AudioClip lastPlayed { get; private set; }
 
-        public void Play() => lastPlayed = clip;
         public void PlayOneShot(AudioClip clip) => lastPlayed = clip;
     }
 
@@ -56,7 +53,6 @@ namespace UnityEngine
 
         public static int GetInt(string key, int defaultValue = 0) => ints.TryGetValue(key, out var value) ? value : defaultValue;
         public static void SetInt(string key, int value) => ints[key] = value;
-        public static bool HasKey(string key) => ints.ContainsKey(key);
         public static void DeleteAll() => ints.Clear();
         public static void Save() { }
 
@@ -112,8 +108,8 @@ namespace UnityEngine.UI
     [Serializable]
     public struct ColorBlock
     {
-        public Color normalColor, disabledColor;
+        public Color disabledColor;
 
-        public static ColorBlock defaultColorBlock => new ColorBlock { normalColor = Color.white, disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f) };
+        public static ColorBlock defaultColorBlock => new ColorBlock { disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f) };
     }
 }

@@ -9,9 +9,7 @@ namespace UnityEngine
     public enum ForceMode
     {
         Force,
-        Acceleration,
-        Impulse,
-        VelocityChange
+        Impulse
     }
 
     public class Rigidbody : Component
@@ -37,13 +35,7 @@ namespace UnityEngine
         {
             if (m_IsKinematic)
                 return;
-            switch (mode)
-            {
-                case ForceMode.Force: velocity += force / mass * Time.fixedDeltaTime; break;
-                case ForceMode.Acceleration: velocity += force * Time.fixedDeltaTime; break;
-                case ForceMode.Impulse: velocity += force / mass; break;
-                default: velocity += force; break;
-            }
+            velocity += mode == ForceMode.Impulse ? force / mass : force / mass * Time.fixedDeltaTime;
         }
 
         internal void Step(float dt)
@@ -85,7 +77,6 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Collider collider { get; internal set; }
-        public Transform transform => gameObject.transform;
     }
 
     public static class Physics
