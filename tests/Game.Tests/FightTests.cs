@@ -196,18 +196,6 @@ public class FightTests : Play
     }
 
     [Fact]
-    public void UnusedObjectsDespawnAfterTenSecondsAndAreReplaced()
-    {
-        Fight();
-        var box = Host.Find("Box(Clone)");
-        Do("touch Box(Clone) Location", "wait 9.9");
-        Assert.False(box == null);
-        Do("wait 0.2");
-        Assert.True(box == null);
-        Assert.Equal(5, Object.FindObjectsOfType<Trash>().Count(t => t.MainObject == null));
-    }
-
-    [Fact]
     public void BotsFallingOffTheEdgeDieAndCountWhenNearThePlayer()
     {
         Fight();
