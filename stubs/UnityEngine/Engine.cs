@@ -242,22 +242,8 @@ namespace UnityEngine
 
         internal static void DestroyNow(Object obj)
         {
-            if (obj.destroyed)
+            if (!(obj is GameObject go) || go.destroyed)
                 return;
-            if (obj is Component c)
-            {
-                if (c is MonoBehaviour mb && mb.awoken)
-                {
-                    if (mb.isActiveAndEnabled)
-                        Send(mb, "OnDisable");
-                    Send(mb, "OnDestroy");
-                    mb.StopAllCoroutines();
-                }
-                c.destroyed = true;
-                c.gameObject.components.Remove(c);
-                return;
-            }
-            var go = (GameObject)obj;
             DestroyTree(go, go.activeInHierarchy);
             go.transform.parent?.children.Remove(go.transform);
         }
