@@ -16,3 +16,6 @@ while ((line = Console.ReadLine()) != null)
         Console.WriteLine(output);
     }
 }
+
+// Unity saves the PlayerPrefs on quit.
+PlayerPrefs.Save();

@@ -1,7 +1,10 @@
 // Stand-in for the Unity engine: the animator remembers its state and parameters (clips and their
-// events are the host's); sound, particles and sprites are blank placeholders.
+// events are the host's); sound, particles and sprites are blank placeholders. PlayerPrefs keep
+// the saves in one plain file beside the build output, read when first used and written by Save().
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -49,12 +52,27 @@ namespace UnityEngine
 
     public static class PlayerPrefs
     {
-        static readonly Dictionary<string, int> ints = new Dictionary<string, int>();
+        static readonly string path = Path.Combine(AppContext.BaseDirectory, "PlayerPrefs.txt");
+        static readonly Dictionary<string, int> ints = Load();
 
         public static int GetInt(string key, int defaultValue = 0) => ints.TryGetValue(key, out var value) ? value : defaultValue;
         public static void SetInt(string key, int value) => ints[key] = value;
         public static void DeleteAll() => ints.Clear();
-        public static void Save() { }
+        public static void Save() => File.WriteAllLines(path, ints.Select(e => e.Key + "=" + e.Value));
+
+        static Dictionary<string, int> Load()
+        {
+            var saved = new Dictionary<string, int>();
+            if (File.Exists(path))
+            {
+                foreach (string line in File.ReadAllLines(path))
+                {
+                    int split = line.LastIndexOf('=');
+                    saved[line.Substring(0, split)] = int.Parse(line.Substring(split + 1));
+                }
+            }
+            return saved;
+        }
 
         /// <summary>
         /// For the host: the saved values.
