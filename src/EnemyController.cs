@@ -245,14 +245,14 @@ public class EnemyController : MonoBehaviour
     }
 
     /// <summary>
-    /// This keeps drawing random fighters until it finds one other than itself with fewer than two
-    /// attackers that is not walking to trash. A fighter is therefore chased by at most two bots
-    /// through this path.
+    /// This keeps drawing random fighters, one a frame, until it finds one other than itself with
+    /// fewer than two attackers that is not walking to trash, or until it is itself sent to trash. A
+    /// fighter is therefore chased by at most two bots through this path.
     /// </summary>
     IEnumerator Find()
     {
         bool isDone = false;
-        while (!isDone)
+        while (!isDone && !isMoveToTrash)
         {
             int enemy = Random.Range(0, SpawnPlayers.Instance.AllPlayers.Count);
             if (SpawnPlayers.Instance.AllPlayers[enemy] != gameObject)
@@ -293,8 +293,8 @@ public class EnemyController : MonoBehaviour
                         AgroTime = 0;
                     }
                 }
-                yield return null;
             }
+            yield return null;
         }
 
         isFinding = false;
@@ -305,7 +305,7 @@ public class EnemyController : MonoBehaviour
         // Nothing runs until the UI has started the match.
         if (!UIController.Instance.start) return;
 
-        for (int i = 0; i < AtackingEnemy.Count; i++)
+        for (int i = AtackingEnemy.Count - 1; i >= 0; i--)
         {
             if (AtackingEnemy[i]!=null)
             {
@@ -492,7 +492,7 @@ public class EnemyController : MonoBehaviour
     {
         if (Random.value<0.1f)
         {
-            int a = Random.Range(1, 3);
+            int a = Random.Range(1, 4);
             if (a == 1)
             {
                 Jump();
@@ -636,7 +636,7 @@ public class EnemyController : MonoBehaviour
                 }
             }
 
-            agent.enabled = false;
+            agent.enabled = !isKnockout;
             Body.useGravity = true;
             CurentScin.GetComponent<Animator>().SetFloat("speed", 0);
             return;

@@ -200,6 +200,10 @@ public class Trash : MonoBehaviour
                 }
           
             }
+            else
+            {
+                bot = null;
+            }
             yield return null;
         }
     }
@@ -253,11 +257,12 @@ public class Trash : MonoBehaviour
         
         LocationCollisions += count;
 
-        // Every positive count change starts another fetch search, even if one is already running.
+        // Every positive count change starts the fetch search over.
         if (LocationCollisions > 0)
         {
             isUse = false;
             
+            StopAllCoroutines();
             StartCoroutine(Find());
         }    
         else

@@ -92,6 +92,8 @@ public class UIController : MonoBehaviour
             }
         }
 
+        if (PlayerController.Instance == null) return;
+
         // Maps the stamina ratio from 0..1 onto 0.1..1.0 so the bar never looks empty; a ratio of
         // 0.5 gives 0.5 * 0.9 + 0.1 = 0.55.
         Endurance.value = PlayerController.Instance.Endurance / PlayerController.Instance.MaxEndurance * 0.9f + 0.1f;

@@ -70,11 +70,12 @@ public class FightTests : Play
     public void BotsChaseTheirTarget()
     {
         Fight();
+        // Two bots that target each other walk to meet.
         var bot = Get<EnemyController>("Bot(Clone)#1");
-        Assert.Same(PlayerController.Instance.gameObject, bot.TargetEnemy);
+        Assert.Same(bot.gameObject, bot.TargetEnemy.GetComponent<EnemyController>().TargetEnemy);
         float d = bot.DistanceToTarget;
         Do("wait 0.1");
-        Assert.Equal(d - 0.5f, bot.DistanceToTarget, 3);
+        Assert.Equal(d - 1f, bot.DistanceToTarget, 3);
     }
 
     [Fact]
@@ -91,8 +92,9 @@ public class FightTests : Play
         Assert.True(Plays(a, "Attack-Light"));
         Assert.Equal(97.1f, a.Endurance, 3);
         var target = a.TargetEnemy.GetComponent<EnemyController>();
+        float e = target.Endurance;
         Do("call " + Name(a) + " OnMyAtack false");
-        Assert.Equal(90, target.Endurance);
+        Assert.Equal(e - 10, target.Endurance, 3);
         Assert.False(target.GetComponent<NavMeshAgent>().enabled);
         Assert.Same(a.gameObject, target.TargetEnemy);
     }
@@ -109,6 +111,17 @@ public class FightTests : Play
         float d = Vector3.Distance(bot.transform.position, box.transform.position);
         Do("wait 0.2");
         Assert.True(Vector3.Distance(bot.transform.position, box.transform.position) < d - 1);
+
+        // With every bot sent off, a second landing restarts the search and cancels no trip; once two
+        // bots are free again, one of them comes.
+        Do("touch Box(Clone)#2 Location", "wait 0.1", "touch Barrel(Clone) Location", "wait 0.1", "touch Barrel(Clone)#2 Location", "wait 0.1");
+        var trips = Bots.Select(b => b.TargetEnemy).ToList();
+        Assert.All(Bots, b => Assert.True(b.isMoveToTrash));
+        var last = Host.Find("Barrel(Clone)#3");
+        Do("touch Barrel(Clone)#3 Location", "wait 0.1", "touch Barrel(Clone)#3 Location", "wait 0.1");
+        Assert.Equal(trips, Bots.Select(b => b.TargetEnemy));
+        Do("part Box(Clone) Location", "part Box(Clone)#2 Location", "wait 0.2");
+        Assert.Single(Bots, b => b.TargetEnemy == last);
     }
 
     [Fact]
@@ -141,13 +154,18 @@ public class FightTests : Play
     public void BotsFleeWhenTiredAndAttacked()
     {
         Fight();
-        var hunted = Bots.First(b => Bots.Any(o => o.TargetEnemy == b.gameObject));
-        var free = Bots.First(b => Bots.All(o => o.TargetEnemy != b.gameObject));
-        hunted.Endurance = free.Endurance = 20;
+        var hunted = Get<EnemyController>("Bot(Clone)#1");
+        var free = hunted.TargetEnemy.GetComponent<EnemyController>();
+        Assert.Same(hunted.gameObject, Assert.Single(free.AtackingEnemy));
+        hunted.Endurance = 20;
         Do("wait 0.1");
         Assert.True(hunted.runAway);
         Assert.Equal("runAwayPosition", hunted.TargetEnemy.name);
         Assert.Equal(10, hunted.GetComponent<NavMeshAgent>().speed);
+        // Its target is left unattacked, and bots listed that chase others are all dropped at once.
+        free.AtackingEnemy.AddRange(Bots.Where(b => b.TargetEnemy != free.gameObject).Take(2).Select(b => b.gameObject));
+        free.Endurance = 20;
+        Do("wait 0.02");
         Assert.False(free.runAway);
         Do("wait 1.1");
         Assert.False(hunted.runAway);
@@ -160,7 +178,7 @@ public class FightTests : Play
         var bot = Get<EnemyController>("Bot(Clone)#1");
         var body = bot.CurentScin.GetComponentInChildren<Trash>();
         Do("touch Player(Clone) Bot(Clone)#1");
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < 5; i++)
         {
             Do("call Player(Clone) OnMyAtack true");
         }
@@ -175,6 +193,7 @@ public class FightTests : Play
         Assert.True(bot.isKnockout);
         Do("wait 0.3");
         Assert.False(bot.isKnockout);
+        Assert.True(bot.GetComponent<NavMeshAgent>().enabled);
         Assert.True(bot.CurentScin.GetComponent<Animator>().enabled);
         Assert.False(body.enabled);
         Assert.DoesNotContain(Bots, b => b.isMoveToTrash);

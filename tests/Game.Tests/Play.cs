@@ -16,6 +16,10 @@ public abstract class Play
 
     protected Play()
     {
+        // The last test's objects are torn down first, as their messages draw random numbers too.
+        Scenes.Register();
+        SceneManager.LoadSceneAsync(0);
+        Time.Run(0.02f);
         Console.SetOut(Log);
         PlayerPrefs.DeleteAll();
         Admanager.Instance.SetAdsEnabled(true);
