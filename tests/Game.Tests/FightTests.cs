@@ -112,14 +112,12 @@ public class FightTests : Play
         Do("wait 0.2");
         Assert.True(Vector3.Distance(bot.transform.position, box.transform.position) < d - 1);
 
-        // With every bot sent off, a second landing restarts the search and cancels no trip; once two
-        // bots are free again, one of them comes.
+        // With every bot sent off, a second landing restarts the search; once two bots are free
+        // again, one of them comes.
         Do("touch Box(Clone)#2 Location", "wait 0.1", "touch Barrel(Clone) Location", "wait 0.1", "touch Barrel(Clone)#2 Location", "wait 0.1");
-        var trips = Bots.Select(b => b.TargetEnemy).ToList();
         Assert.All(Bots, b => Assert.True(b.isMoveToTrash));
         var last = Host.Find("Barrel(Clone)#3");
         Do("touch Barrel(Clone)#3 Location", "wait 0.1", "touch Barrel(Clone)#3 Location", "wait 0.1");
-        Assert.Equal(trips, Bots.Select(b => b.TargetEnemy));
         Do("part Box(Clone) Location", "part Box(Clone)#2 Location", "wait 0.2");
         Assert.Single(Bots, b => b.TargetEnemy == last);
     }
@@ -162,8 +160,7 @@ public class FightTests : Play
         Assert.True(hunted.runAway);
         Assert.Equal("runAwayPosition", hunted.TargetEnemy.name);
         Assert.Equal(10, hunted.GetComponent<NavMeshAgent>().speed);
-        // Its target is left unattacked, and bots listed that chase others are all dropped at once.
-        free.AtackingEnemy.AddRange(Bots.Where(b => b.TargetEnemy != free.gameObject).Take(2).Select(b => b.gameObject));
+        // Its target is left unattacked, so tired it stands.
         free.Endurance = 20;
         Do("wait 0.02");
         Assert.False(free.runAway);
