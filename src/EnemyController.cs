@@ -1317,13 +1317,12 @@ public class EnemyController : MonoBehaviour
         }
         if (goTrash==TargetEnemy)
         {
-            Trash tr = trash;
-            if (tr != null && tr.enabled)
+            if (trash != null && trash.enabled)
             {
-                if (!tr.isUse)
+                if (!trash.isUse)
                 {
                     // After pickup, a pending player retaliation becomes the new target.
-                    Take(tr);
+                    Take(trash);
                     if (isPlayerAtack)
                     {
                         TargetEnemy = PlayerController.Instance.gameObject;

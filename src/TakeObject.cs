@@ -158,9 +158,9 @@ public class TakeObject : MonoBehaviour {
 
         trashList[0].Master = PlayerController.Instance.gameObject;
 
-        // A weight of 0 is a light item held in the Light anchor; anything else goes in the Heavy
+        // An InHand item is held in the Light anchor; anything else goes in the Heavy
         // anchor and holds the "take" animator flag on.
-        if ((int)trashList[0].weight == 0){
+        if (trashList[0].weight == Trash.Weight.InHand){
             temp.transform.SetParent(hand.Light.transform);
             PlayerController.Instance.CurentScin.GetComponent<Animator> ().Play ("PickUpLight");
         }else{
@@ -201,7 +201,7 @@ public class TakeObject : MonoBehaviour {
         if (hand.isHave()){
             PlayerController.Instance.Stop(true);
 
-            if ((int)ObjectInHand.GetComponentInChildren<Trash>().weight == 0)
+            if (ObjectInHand.GetComponentInChildren<Trash>().weight == Trash.Weight.InHand)
             {
                 PlayerController.Instance.CurentScin.GetComponent<Animator> ().Play ("Throw");
             }else{
@@ -213,7 +213,7 @@ public class TakeObject : MonoBehaviour {
     }
 
     /// <summary>
-    /// Stamina is charged by mass, not by the Trash weight class, so a weight-1 item below half of
+    /// Stamina is charged by mass, not by the Trash weight class, so an OverHead item below half of
     /// MaxWeight still costs the light amount.
     /// </summary>
     public void OnThrow(){
@@ -269,7 +269,7 @@ public class TakeObject : MonoBehaviour {
             TargetRb.GetComponent<Rigidbody>().AddForce(ForceDirection.transform.forward * Force * PowerUpFactor, ForceMode.Impulse);
             // Light items collide with the player again straight away; heavy ones wait one physics
             // step through nextFrame.
-            if ((int)ObjectInHand.GetComponentInChildren<Trash> ().weight == 0)
+            if (ObjectInHand.GetComponentInChildren<Trash> ().weight == Trash.Weight.InHand)
             {
                 foreach (Collider p in PlayerController.Instance.gameObject.GetComponentsInChildren<Collider>(true))
                 {
