@@ -136,27 +136,27 @@ public class Trash : MonoBehaviour
 
         if (collision.gameObject.tag == "Enemy")
         {
-            bool isLow = false;
-            // Example: with MaxWeight 10, a mass of 5 or more counts as low.
+            bool isHeavy = false;
+            // Example: with MaxWeight 10, a mass of 5 or more counts as heavy.
             if (GetComponent<Rigidbody>().mass >= SpawnObject.Instance.MaxWeight/2)
             {
-                isLow = true;
+                isHeavy = true;
             }
 
             if(isUse)
-                collision.gameObject.GetComponent<EnemyController>().SlowDown(isLow, Master);
+                collision.gameObject.GetComponent<EnemyController>().SlowDown(isHeavy, Master);
         }
 
         if (collision.gameObject.tag == "Player")
         {
-            bool isLow = false;
+            bool isHeavy = false;
             if (GetComponent<Rigidbody>().mass >= SpawnObject.Instance.MaxWeight/2)
             {
-                isLow = true;
+                isHeavy = true;
             }
             
             if(isUse)
-                collision.gameObject.GetComponent<PlayerController>().SlowDown(isLow, Master);
+                collision.gameObject.GetComponent<PlayerController>().SlowDown(isHeavy, Master);
         }
     }
 
@@ -284,10 +284,10 @@ public class Trash : MonoBehaviour
             collisionList.Add(other);
             if (other.tag == "Enemy")
             {
-                bool isLow = false;
+                bool isHeavy = false;
                 if (GetComponent<Rigidbody>().mass >= SpawnObject.Instance.MaxWeight/2)
                 {
-                    isLow = true;
+                    isHeavy = true;
                 }
 
             if(isUse)
@@ -296,7 +296,7 @@ public class Trash : MonoBehaviour
                 if(MainObject != null)
                     Master = null;
                 
-                other.GetComponent<EnemyController>().SlowDown(isLow, Master);
+                other.GetComponent<EnemyController>().SlowDown(isHeavy, Master);
             }
                 
 
@@ -304,10 +304,10 @@ public class Trash : MonoBehaviour
 
             if (other.tag == "Player")
             {
-                bool isLow = false;
+                bool isHeavy = false;
                 if (GetComponent<Rigidbody>().mass >= SpawnObject.Instance.MaxWeight/2)
                 {
-                    isLow = true;
+                    isHeavy = true;
                 }
                 
 
@@ -316,7 +316,7 @@ public class Trash : MonoBehaviour
                 if(MainObject != null)
                     Master = null;
                 
-                other.GetComponent<PlayerController>().SlowDown(isLow, Master);
+                other.GetComponent<PlayerController>().SlowDown(isHeavy, Master);
             }
 
             }
