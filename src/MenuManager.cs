@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using AnalyticsPack;
 
 /// <summary>
 /// Menu state lives in PlayerPrefs; most UI is refreshed every frame in Update.
@@ -113,20 +114,20 @@ public class MenuManager : MonoBehaviour
 			else
 				Screens[i].SetActive(false);
 		}
-		// Screens 0, 1 and 2 map to analytics windows 1, 5 and 9.
+		// Screens 0, 1 and 2 are the MainMenu, ShopWindow and Levels analytics windows.
 		if (Screens[0].activeSelf)
 		{
-			AnalyticsWizard.Instance.gameObject.GetComponent<AnalyticsWindow>().ApplyWindow(1);
+			AnalyticsWizard.Instance.gameObject.GetComponent<AnalyticsWindow>().ApplyWindow(Menu.MainMenu);
 		}
 		else
 			if (Screens[1].activeSelf)
 			{
-				AnalyticsWizard.Instance.gameObject.GetComponent<AnalyticsWindow>().ApplyWindow(5);
+				AnalyticsWizard.Instance.gameObject.GetComponent<AnalyticsWindow>().ApplyWindow(Menu.ShopWindow);
 			}
 			else
 				if (Screens[2].activeSelf)
 				{
-					AnalyticsWizard.Instance.gameObject.GetComponent<AnalyticsWindow>().ApplyWindow(9);
+					AnalyticsWizard.Instance.gameObject.GetComponent<AnalyticsWindow>().ApplyWindow(Menu.Levels);
 				}
 		PlayerPrefs.SetInt("MenuActive", 0);
 		// Skins load before SetCurrentScin because it reads BoughtSkins.
@@ -270,7 +271,7 @@ public class MenuManager : MonoBehaviour
         }
         else {
             AnalyticsWizard.Instance.NoMoney();
-            AnalyticsWizard.Instance.gameObject.GetComponent<AnalyticsWindow>().ApplyWindow(7);
+            AnalyticsWizard.Instance.gameObject.GetComponent<AnalyticsWindow>().ApplyWindow(Menu.NoMoneyWindow);
             NoMoneyWindow.SetActive(true);
         }
 	}
@@ -281,13 +282,13 @@ public class MenuManager : MonoBehaviour
 		{
 			if (tap)
 				AnalyticsWizard.Instance.TapShop();
-			AnalyticsWizard.Instance.gameObject.GetComponent<AnalyticsWindow>().ApplyWindowDelayed(5);
+			AnalyticsWizard.Instance.gameObject.GetComponent<AnalyticsWindow>().ApplyWindowDelayed(Menu.ShopWindow);
 		}
 		else if (Screens[2].activeSelf)
 		{
 			if(tap)
 				AnalyticsWizard.Instance.TapLevels();
-			AnalyticsWizard.Instance.gameObject.GetComponent<AnalyticsWindow>().ApplyWindowDelayed(9);
+			AnalyticsWizard.Instance.gameObject.GetComponent<AnalyticsWindow>().ApplyWindowDelayed(Menu.Levels);
 		}
 	}
 	public void BoughtCurrentLocation()

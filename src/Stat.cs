@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
+using AnalyticsPack;
 
 [System.Serializable]
 public class Strength
@@ -107,7 +108,7 @@ public class Stat : MonoBehaviour {
             }else{
                 NoMoneyWindow.SetActive(true);
                 AnalyticsWizard.Instance.NoMoney();
-                AnalyticsWizard.Instance.gameObject.GetComponent<AnalyticsWindow>().ApplyWindow(7);
+                AnalyticsWizard.Instance.gameObject.GetComponent<AnalyticsWindow>().ApplyWindow(Menu.NoMoneyWindow);
             }  
         }
     }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using AnalyticsPack;
 
 public class UIController : MonoBehaviour
 {
@@ -47,7 +48,7 @@ public class UIController : MonoBehaviour
     
     private void Start()
     {
-        AnalyticsWizard.Instance.gameObject.GetComponent<AnalyticsWindow>().ApplyWindow(6);
+        AnalyticsWizard.Instance.gameObject.GetComponent<AnalyticsWindow>().ApplyWindow(Menu.GameWindow);
         // Difficulty is stored from zero and reported from one.
         AnalyticsWizard.Instance.StartLevel(1, PlayerPrefs.GetInt("Difficulty", 0) + 1);
 
@@ -201,7 +202,7 @@ public class UIController : MonoBehaviour
         WinScreen.SetActive(true);
 
         AnalyticsWizard.Instance.WinLevel(PlayerPrefs.GetInt("Difficulty", 0) + 1);
-        AnalyticsWizard.Instance.gameObject.GetComponent<AnalyticsWindow>().ApplyWindow(3);
+        AnalyticsWizard.Instance.gameObject.GetComponent<AnalyticsWindow>().ApplyWindow(Menu.WinWindow);
         HalfHorse.Instance.Show("winlose");
     }
 
@@ -229,7 +230,7 @@ public class UIController : MonoBehaviour
                 LooseScreen.SetActive(true);
                 RevivalScreen.SetActive(false);
                 AnalyticsWizard.Instance.LoseLevel(PlayerPrefs.GetInt("Difficulty", 0) + 1);
-                AnalyticsWizard.Instance.gameObject.GetComponent<AnalyticsWindow>().ApplyWindow(4);
+                AnalyticsWizard.Instance.gameObject.GetComponent<AnalyticsWindow>().ApplyWindow(Menu.LoseWindow);
                 HalfHorse.Instance.Show("winlose");
             }
         }

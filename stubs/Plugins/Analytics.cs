@@ -40,13 +40,13 @@ public class AnalyticsWizard : MonoBehaviour
 
 public class AnalyticsWindow : MonoBehaviour
 {
-    public void ApplyWindow(int id) => Debug.Log("Analytics: window " + (AnalyticsPack.Menu)id);
+    public void ApplyWindow(AnalyticsPack.Menu window) => Debug.Log("Analytics: window " + window);
 
-    public void ApplyWindowDelayed(int id) => StartCoroutine(Delayed(id));
+    public void ApplyWindowDelayed(AnalyticsPack.Menu window) => StartCoroutine(Delayed(window));
 
-    private IEnumerator Delayed(int id)
+    private IEnumerator Delayed(AnalyticsPack.Menu window)
     {
         yield return null;
-        ApplyWindow(id);
+        ApplyWindow(window);
     }
 }
