@@ -68,7 +68,7 @@ public class MenuManager : MonoBehaviour
         {
             // The default balance for a new player depends on whether ads are enabled; once saved,
             // the stored value is used.
-            if (adsmaster.IsAdsEnabled())
+            if (Admanager.Instance.IsAdsEnabled())
                 return PlayerPrefs.GetInt("Money", GameSettings.Instance.NewGameMoney);
             else
                 return PlayerPrefs.GetInt("Money", GameSettings.Instance.AmazonMoney);
@@ -181,7 +181,7 @@ public class MenuManager : MonoBehaviour
 		BoughtSkins[0] = true;
 
         // With ads disabled every skin is unlocked, but only in memory until saved.
-        if (!adsmaster.IsAdsEnabled())
+        if (!Admanager.Instance.IsAdsEnabled())
         {
             for (int i = 0; i < BoughtSkins.Length; i++)
             {

@@ -170,7 +170,7 @@ public class UIController : MonoBehaviour
     public void PauseOn()
     {
         Time.timeScale = 0f;
-        HalfHorse.Instance.Show("pause");
+        AdsManager.Instance.Show("pause");
     }
     public void pauseOff()
     {
@@ -203,12 +203,12 @@ public class UIController : MonoBehaviour
 
         AnalyticsWizard.Instance.WinLevel(PlayerPrefs.GetInt("Difficulty", 0) + 1);
         AnalyticsWizard.Instance.gameObject.GetComponent<AnalyticsWindow>().ApplyWindow(Menu.WinWindow);
-        HalfHorse.Instance.Show("winlose");
+        AdsManager.Instance.Show("winlose");
     }
 
     public void Submit()
     {
-        HalfHorse.Instance.Show("totem");
+        AdsManager.Instance.Show("totem");
     }
 
     public void YouLose(bool Revival)
@@ -231,7 +231,7 @@ public class UIController : MonoBehaviour
                 RevivalScreen.SetActive(false);
                 AnalyticsWizard.Instance.LoseLevel(PlayerPrefs.GetInt("Difficulty", 0) + 1);
                 AnalyticsWizard.Instance.gameObject.GetComponent<AnalyticsWindow>().ApplyWindow(Menu.LoseWindow);
-                HalfHorse.Instance.Show("winlose");
+                AdsManager.Instance.Show("winlose");
             }
         }
         else

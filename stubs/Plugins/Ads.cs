@@ -18,14 +18,6 @@ public class AdsController
     public void Show(string placement) => Debug.Log("Ad: " + placement);
 }
 
-public class HalfHorse
-{
-    private static HalfHorse _instance;
-    public static HalfHorse Instance => _instance ??= new HalfHorse();
-
-    public void Show(string placement) => Debug.Log("Ad: " + placement);
-}
-
 public class Admanager
 {
     private static Admanager _instance;
@@ -38,11 +30,6 @@ public class Admanager
     /// For tests only: what the no-ads purchase would switch.
     /// </summary>
     public void SetAdsEnabled(bool enabled) => adsEnabled = enabled;
-}
-
-public static class adsmaster
-{
-    public static bool IsAdsEnabled() => Admanager.Instance.IsAdsEnabled();
 }
 
 public class FakeManager
