@@ -4,10 +4,7 @@ using UnityEngine;
 
 namespace AnalyticsPack
 {
-    public class Ev
-    {
-        public string Name;
-    }
+    public class Ev { }
 }
 
 public class AnalyticsWizard : MonoBehaviour

@@ -1,17 +1,10 @@
 // Stand-ins for the plain types that the SDK interfaces name.
 namespace PaperPlaneTools
 {
-    public class Alert
-    {
-        public string Title;
-        public string Message;
-    }
+    public class Alert { }
 }
 
 namespace Tutela
 {
-    public class FailedToInitializeEventArgs : System.EventArgs
-    {
-        public string Reason;
-    }
+    public class FailedToInitializeEventArgs : System.EventArgs { }
 }
